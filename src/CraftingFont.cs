@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using HarmonyLib;
 using TMPro;
 using UnityEngine;
@@ -70,10 +71,10 @@ internal static class CraftingFont
   // Removes a tag this class applied earlier.
   private static void Strip(TMP_Text text)
   {
-    // Wrap leaves at most one of our tags in front, so removing the first match is enough.
+    // Wrap leaves at most one of our tags in front, and Ours finds it.
     if (!text || string.IsNullOrEmpty(text.text)) return;
-    foreach (string tag in used)
-      if (text.text.StartsWith(tag, StringComparison.Ordinal)) { text.text = text.text.Substring(tag.Length); break; }
+    string tag = Ours(text.text);
+    if (tag != null) text.text = text.text.Substring(tag.Length);
   }
 
   // Runs a wrapping pass when the runic crafting menus are on; an error turns them off until the game restarts.
@@ -92,13 +93,15 @@ internal static class CraftingFont
     if (string.IsNullOrEmpty(s)) return;
     // The tag depends on the text's color, so a grey row and a normal row get different tags.
     string tag = Tag(text.color);
-    if (s.StartsWith(tag, StringComparison.Ordinal)) return; // already tagged: nothing to do
-    foreach (string t in used) // an older tag of ours: replace it
-      if (s.StartsWith(t, StringComparison.Ordinal)) { s = s.Substring(t.Length); break; }
     // Remembered so Strip and later passes can recognise it.
     used.Add(tag);
-    text.text = tag + s;
+    string old = Ours(s);
+    if (old == tag) return; // already tagged: nothing to do
+    text.text = tag + s.Substring(old?.Length ?? 0); // an older tag of ours: replace it
   }
+
+  // The longest of our tags that the text starts with, since a plain tag is the start of a colored one.
+  private static string Ours(string s) => used.Where(t => s.StartsWith(t, StringComparison.Ordinal)).MaxBy(t => t.Length);
 
   // The sign's style tag, plus the crafting menu's color when it is on and the game's own color is not plain dim grey
   // (whose own color is the "can't make this" read).
