@@ -73,7 +73,7 @@ public abstract class ConfigEntryBase(ConfigFile file, ConfigDescription descrip
 
 public sealed class ConfigEntry<T>(ConfigFile file, T defaultValue, ConfigDescription description) : ConfigEntryBase(file, description)
 {
-  private T current = (T)(description.AcceptableValues?.Clamp(defaultValue!) ?? defaultValue!);
+  private T current = Clamp(description, defaultValue!);
 
   public event EventHandler? SettingChanged;
 
@@ -83,7 +83,7 @@ public sealed class ConfigEntry<T>(ConfigFile file, T defaultValue, ConfigDescri
     get => current;
     set
     {
-      T clamped = (T)(Description.AcceptableValues?.Clamp(value!) ?? value!);
+      T clamped = Clamp(Description, value!);
       if (EqualityComparer<T>.Default.Equals(clamped, current)) return;
       current = clamped;
       ConfigFile.Save();
@@ -106,15 +106,17 @@ public sealed class ConfigEntry<T>(ConfigFile file, T defaultValue, ConfigDescri
       object parsed = typeof(T) == typeof(Color) ? ParseColor(text)
         : typeof(T).IsEnum ? Enum.Parse(typeof(T), text, true)
         : Convert.ChangeType(text, typeof(T), CultureInfo.InvariantCulture);
-      current = (T)(Description.AcceptableValues?.Clamp(parsed) ?? parsed);
+      current = Clamp(Description, parsed);
     }
     catch (Exception) { }
   }
 
+  private static T Clamp(ConfigDescription description, object value) => (T)(description.AcceptableValues?.Clamp(value) ?? value);
+
   private static Color ParseColor(string hex)
   {
     float Channel(int i) => Convert.ToInt32(hex.Substring(i * 2, 2), 16) / 255f;
-    return new Color(Channel(0), Channel(1), Channel(2), hex.Length >= 8 ? Channel(3) : 1f);
+    return new Color(Channel(0), Channel(1), Channel(2), Channel(3));
   }
 }
 
