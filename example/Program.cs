@@ -42,7 +42,7 @@ public static class Program
 
   private static void PrintRows(Game game)
   {
-    foreach (Transform row in game.Gui.m_recipeListRoot) Print("recipe row", row.Find("name")!.GetComponent<TMP_Text>());
+    foreach (Transform row in game.Gui.m_recipeListRoot) Console.WriteLine($"recipe row: {Text(row.Find("name")!)}");
   }
 
   private static string Text(Transform t) => t.GetComponent<TMP_Text>().text;
@@ -65,9 +65,10 @@ public sealed class Game
     Texture atlas = new() { name = "Runes SDF Atlas" };
     SignFont = new TMP_FontAsset { name = "Runes SDF", atlasTexture = atlas, material = new Material { name = "Runes SDF Material", mainTexture = atlas } };
     Outline = new Material { name = "Runes SDF - Outline", mainTexture = atlas };
+    TextMeshProUGUI widget = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+    widget.font = SignFont;
     GameObject sign = new("sign");
-    sign.AddComponent<Sign>().m_textWidget = new GameObject("Text").AddComponent<TextMeshProUGUI>();
-    sign.GetComponent<Sign>().m_textWidget.font = SignFont;
+    sign.AddComponent<Sign>().m_textWidget = widget;
     Scene = new GameObject("_NetScene").AddComponent<ZNetScene>();
     Scene.m_prefabs.Add(sign);
     Hud = new GameObject("hud").AddComponent<Hud>();

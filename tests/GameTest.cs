@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using BepInEx;
-using BepInEx.Configuration;
 using PotatoRunes.Example;
 using TMPro;
 using UnityEngine;
@@ -25,8 +24,8 @@ public abstract class GameTest : IDisposable
 
   protected GameTest()
   {
-    foreach (string name in new[] { "HoverFont", "CraftingFont", "StatusEffectFont" })
-      foreach (FieldInfo f in typeof(Plugin).Assembly.GetType("PotatoRunes." + name)!.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+    foreach (Type patches in new[] { typeof(HoverFont), typeof(CraftingFont), typeof(StatusEffectFont) })
+      foreach (FieldInfo f in patches.GetFields(BindingFlags.Static | BindingFlags.NonPublic))
         if (!f.IsInitOnly) f.SetValue(null, null);
         else f.FieldType.GetMethod("Clear")?.Invoke(f.GetValue(null), null);
     Paths.ConfigPath = Directory.CreateTempSubdirectory().FullName;
