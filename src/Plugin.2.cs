@@ -8,7 +8,7 @@ using System.Linq;
 using TMPro;
 using UnityEngine;
 
-namespace PotatoRunes
+namespace PotatoRunes.Legacy
 {
     [BepInPlugin(Id, "Potato Runes", Version)]
     public sealed class Plugin : BaseUnityPlugin
