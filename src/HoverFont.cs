@@ -56,11 +56,11 @@ internal static class HoverFont
     // The size becomes a percentage: 1.15 gives 115, which becomes "<size=115%>".
     int size = Mathf.RoundToInt(Plugin.TextSize.Value * 100f);
     bool bold = Plugin.Bold.Value;
-    string att = FontTag();
+    string font = FontTag();
     // The key holds every input of the tag, so a change to size, bold or font tag rebuilds it.
-    string key = $"{size}|{bold}|{att}";
+    string key = $"{size}|{bold}|{font}";
     if (tag != null && key == tagFor) return tag;
-    tag = $"{att}<size={size}%>" + (bold ? "<b>" : "");
+    tag = $"{font}<size={size}%>" + (bold ? "<b>" : "");
     tagFor = key;
     return tag;
   }
