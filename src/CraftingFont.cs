@@ -46,13 +46,12 @@ internal static class CraftingFont
   // Toggling in the GUI applies at once to the rows already shown.
   internal static void Refresh()
   {
-    InventoryGui i = InventoryGui.instance;
-    if (failed || !i || !i.m_recipeListRoot) return;
+    InventoryGui gui = InventoryGui.instance;
+    if (failed || !gui || !gui.m_recipeListRoot) return;
     try
     {
-      foreach (object c in i.m_recipeListRoot)
+      foreach (Transform row in gui.m_recipeListRoot)
       {
-        Transform row = (Transform)c;
         Transform t = row.Find("name");
         TMP_Text text = t ? t.GetComponent<TMP_Text>() : null;
         // Switching off takes our tag off each row already shown.
@@ -61,8 +60,8 @@ internal static class CraftingFont
       }
       if (!Plugin.Crafting.Value)
       {
-        Strip(i.m_craftingStationName);
-        Strip(i.m_recipeName);
+        Strip(gui.m_craftingStationName);
+        Strip(gui.m_recipeName);
       }
     }
     catch (Exception e) { Plugin.Log.LogError($"Runic crafting menus are off until the game restarts: {e.GetBaseException().Message}"); failed = true; }
