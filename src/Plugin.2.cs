@@ -132,7 +132,7 @@ namespace PotatoRunes.Legacy
             string key = size + "|" + bold + "|" + (material ? material.GetInstanceID() : 0);
             if (tag != null && key == tagFor) { return tag; }
 
-            string material2 = "";
+            string materialAttribute = "";
             if (material)
             {
                 // Register the material under the hash of a name of our own, so the tag can name it.
@@ -144,10 +144,10 @@ namespace PotatoRunes.Legacy
                 {
                     MaterialReferenceManager.AddFontMaterial(hash, material);
                 }
-                material2 = " material=\"" + name + "\"";
+                materialAttribute = " material=\"" + name + "\"";
             }
 
-            tag = "<font=\"" + signFont.name + "\"" + material2 + "><size=" + size + "%>"
+            tag = "<font=\"" + signFont.name + "\"" + materialAttribute + "><size=" + size + "%>"
                 + (bold ? "<b>" : "");
             tagFor = key;
             return tag;
