@@ -38,7 +38,7 @@ internal static class CraftingFont
     // No rows means nothing was added this call.
     if (!root || root.childCount is 0) return;
     // AddRecipeToList appends, so the last child is the new row.
-    Transform row = root.GetChild(root.childCount - 1); // the row just added
+    Transform row = root.GetChild(root.childCount - 1);
     Transform t = row.Find("name");
     Wrap(t ? t.GetComponent<TMP_Text>() : null);
   });

@@ -64,7 +64,7 @@ internal static class StatusEffectFont
     }
     if (!text.gameObject.activeSelf) return; // inactive text is left alone until it shows again
     // Each time the set grows past 256, destroyed texts are swept out.
-    if (!text.richText) { text.richText = true; richOn.Add(text); if (richOn.Count > 256) richOn.RemoveWhere(t => !t); } // prunes destroyed texts
+    if (!text.richText) { text.richText = true; richOn.Add(text); if (richOn.Count > 256) richOn.RemoveWhere(t => !t); }
     string s = text.text;
     if (string.IsNullOrEmpty(s) || s.StartsWith(tag, System.StringComparison.Ordinal)) return;
     text.text = tag + s;
